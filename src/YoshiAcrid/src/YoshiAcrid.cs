@@ -92,7 +92,7 @@ namespace YoshiAcrid
                 var modelLocator = body.GetComponent<ModelLocator>();
                 if (!modelLocator)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + skinName + $"\" skin to \"" + bodyPrefabName + "\" because it doesn't have \"ModelLocator\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyPrefabName + "\" because it doesn't have \"ModelLocator\" component");
                     return;
                 }
 
@@ -101,7 +101,7 @@ namespace YoshiAcrid
                 var skinController = model ? model.GetComponent<ModelSkinController>() : null;
                 if (!skinController)
                 {
-                    InstanceLogger.LogWarning("Failed to add \"" + skinName + $"\" skin to \"" + bodyPrefabName + "\" because it doesn't have \"ModelSkinController\" component");
+                    InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyPrefabName + "\" because it doesn't have \"ModelSkinController\" component");
                     return;
                 }
 
@@ -156,13 +156,13 @@ namespace YoshiAcrid
             }
             catch (FieldException e)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + skinName + $"\" skin to \"" + bodyPrefabName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyPrefabName + "\"");
                 InstanceLogger.LogWarning("Field causing issue: " + e.Message);
                 InstanceLogger.LogError(e.InnerException);
             }
             catch (Exception e)
             {
-                InstanceLogger.LogWarning("Failed to add \"" + skinName + $"\" skin to \"" + bodyPrefabName + "\"");
+                InstanceLogger.LogWarning("Failed to add \"" + skinName + "\" skin to \"" + bodyPrefabName + "\"");
                 InstanceLogger.LogError(e);
             }
         }
